@@ -1,0 +1,125 @@
+using System;
+using System.Globalization;
+using System.IO;
+
+namespace Zalretec.IntelHexInterpreter
+{
+    public static class Core
+    {
+        /// <summary>
+        /// Upper address bits from the latest extended linear address record, added to each later
+        /// record's 16-bit offset.
+        /// </summary>
+        private static uint ExtendedAddress;
+        
+        
+        static Core()
+        {
+        }
+
+        /// <summary>
+        /// Consumes two hex characters from the front of line; shorter input or non-hex digits
+        /// throw.
+        /// </summary>
+        private static byte LoadNextByte(ref string line)
+        {
+            string lineInHex = line.Substring(0, 2);
+            line = line.Substring(2);
+
+            return byte.Parse(lineInHex, NumberStyles.HexNumber);
+        }
+
+        private static HexLine ParseHexLine(string line)
+        {
+            HexLine hl = new HexLine();
+            
+            // Skip the ":"; fields follow in order: count, big-endian offset, type, data,
+            // checksum.
+            line = line.Substring(1);
+            hl.ByteCount  = LoadNextByte(ref line);
+            hl.Address = ExtendedAddress;
+            hl.Address += (uint)LoadNextByte(ref line) << 8;
+            hl.Address += LoadNextByte(ref line);
+            hl.RecordType = (DataRecordType)LoadNextByte(ref line);
+            hl.Data = new byte[hl.ByteCount];
+
+            for (int i = 0; i < hl.ByteCount; i++)
+            {
+                hl.Data[i] = LoadNextByte(ref line);
+            }
+            hl.Checksum = LoadNextByte(ref line);
+            
+            return hl;
+        }
+
+        private static void CheckLine(string line)
+        {
+            if(!line.StartsWith(":"))
+            {
+                throw new FormatException("Line doesn't start with \":\"");
+            }
+            string lineWorkingOn = line.Substring(1);
+            byte checksum = 0;
+            // Byte addition wraps, so a valid line, checksum included, sums to 0 mod 256: 03 00 30
+            // 00 02 33 7A gives E2, plus checksum 1E gives 00.
+            while(lineWorkingOn.Length >= 2)
+            {
+                checksum += LoadNextByte(ref lineWorkingOn);
+            }
+            if(checksum != 0)
+            {
+                throw new FormatException("Checkusm error");
+            }
+        }
+        
+        public static HexFile InterpretHexFile(string path)
+        {
+            using (FileStream fileStream = new FileStream(path, FileMode.Open))
+            {
+                return InterpretHexFile(fileStream);
+            }
+        }
+
+        public static HexFile InterpretHexFile(Stream stream)
+        {
+            // Static, so reset to stop a previous call's base carrying over.
+            ExtendedAddress = 0;
+            HexFile hf = new HexFile();
+            StreamReader sr = new StreamReader(stream);
+            bool exit = false;
+            
+            while(exit == false)
+            {
+                string line = sr.ReadLine();
+
+                CheckLine(line);
+                HexLine hl = ParseHexLine(line);
+                switch(hl.RecordType)
+                {
+                    case DataRecordType.DataRecord:
+                        hf.Add(hl);
+                        break;
+                    case DataRecordType.EndOfFileRecord:
+                        exit = true;
+                        break;
+                    case DataRecordType.ExtendedLinearAddressRecord:
+                        // Data bytes 08 00 give base 0x08000000.
+                        ExtendedAddress = ((uint)hl.Data[0]<<24) + ((uint)hl.Data[1]<<16);
+                        break;
+                    case DataRecordType.StartLinearAddressRecord:
+                        break;
+                }
+                
+                
+                
+            }
+
+            return hf;
+        }
+
+        public static bool CompareFiles(string filePath1, string filePath2)
+        {
+            return false;
+        }
+    }
+}
