@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace Zalretec.IntelHexInterpreter
 {
@@ -119,7 +121,21 @@ namespace Zalretec.IntelHexInterpreter
 
         public static bool CompareFiles(string filePath1, string filePath2)
         {
-            return false;
+            Dictionary<uint, HexLine> lines1 = InterpretHexFile(filePath1).LinesDictionary;
+            Dictionary<uint, HexLine> lines2 = InterpretHexFile(filePath2).LinesDictionary;
+            if(lines1.Count != lines2.Count)
+            {
+                return false;
+            }
+            foreach (KeyValuePair<uint, HexLine> pair in lines1)
+            {
+                HexLine other;
+                if(!lines2.TryGetValue(pair.Key, out other) || !other.Data.SequenceEqual(pair.Value.Data))
+                {
+                    return false;
+                }
+            }
+            return true;
         }
     }
 }
