@@ -9,9 +9,10 @@ namespace Zalretec.IntelHexInterpreter
     public static class Core
     {
         /// <summary>
-        /// Upper address bits from the latest extended linear address record, added to each later
-        /// record's 16-bit offset.
+        /// Base address from the latest extended linear or extended segment address record, added
+        /// to each later record's 16-bit offset; one per thread, so parallel calls don't share it.
         /// </summary>
+        [ThreadStatic]
         private static uint ExtendedAddress;
         
         
@@ -76,7 +77,7 @@ namespace Zalretec.IntelHexInterpreter
         
         public static HexFile InterpretHexFile(string path)
         {
-            using (FileStream fileStream = new FileStream(path, FileMode.Open))
+            using (FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 return InterpretHexFile(fileStream);
             }
@@ -93,6 +94,10 @@ namespace Zalretec.IntelHexInterpreter
             while(exit == false)
             {
                 string line = sr.ReadLine();
+                if(line == null)
+                {
+                    throw new FormatException("Missing end-of-file record");
+                }
 
                 CheckLine(line);
                 HexLine hl = ParseHexLine(line);
@@ -103,6 +108,10 @@ namespace Zalretec.IntelHexInterpreter
                         break;
                     case DataRecordType.EndOfFileRecord:
                         exit = true;
+                        break;
+                    case DataRecordType.ExtendedSegmentAddressRecord:
+                        // Data bytes 10 00 give segment 0x1000, base 0x00010000.
+                        ExtendedAddress = ((uint)hl.Data[0]<<12) + ((uint)hl.Data[1]<<4);
                         break;
                     case DataRecordType.ExtendedLinearAddressRecord:
                         // Data bytes 08 00 give base 0x08000000.

@@ -5,7 +5,7 @@ namespace Zalretec.IntelHexInterpreter
     public struct HexLine
     {
         /// <summary>
-        /// Includes the extended linear base.
+        /// Includes the extended linear or segment base.
         /// </summary>
         public uint Address { get; set; }
         public byte ByteCount { get; set; }

@@ -24,6 +24,9 @@ namespace Zalretec.IntelHexInterpreter.Tests
 
             HexFile second = Interpret(":01004000556A\n:00000001FF\n");
             Assert.Equal(new byte[] { 0x55 }, second.LinesDictionary[0x40].Data);
+
+            HexFile segmented = Interpret(":020000021000EC\n:0300300002337A1E\n:00000001FF\n");
+            Assert.Equal(new byte[] { 0x02, 0x33, 0x7A }, segmented.LinesDictionary[0x00010030].Data);
         }
 
         [Fact]
