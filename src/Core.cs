@@ -14,11 +14,6 @@ namespace Zalretec.IntelHexInterpreter
         /// </summary>
         [ThreadStatic]
         private static uint ExtendedAddress;
-        
-        
-        static Core()
-        {
-        }
 
         /// <summary>
         /// Consumes two hex characters from the front of line; shorter input or non-hex digits
