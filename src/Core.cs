@@ -21,10 +21,10 @@ namespace Zalretec.IntelHexInterpreter
         /// </summary>
         private static byte LoadNextByte(ref string line)
         {
-            string lineInHex = line.Substring(0, 2);
+            string byteInHex = line.Substring(0, 2);
             line = line.Substring(2);
 
-            return byte.Parse(lineInHex, NumberStyles.HexNumber);
+            return byte.Parse(byteInHex, NumberStyles.HexNumber);
         }
 
         private static HexLine ParseHexLine(string line)
